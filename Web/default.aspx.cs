@@ -9,6 +9,8 @@ public partial class Default : System.Web.UI.Page
 {
     GeneralFunction ObjFunctions = new GeneralFunction();
     PopulateObject FillObject = new PopulateObject();
+    protected TextBox txtUserName;
+    protected TextBox txtPassword;
 
     /// <summary>
     /// Theme can only be set in PreInit or earlier, which is why this runs here and not in
@@ -108,5 +110,25 @@ public partial class Default : System.Web.UI.Page
             SqlObjConn.Close();
         }
     }//END PageLoad
+
+    // SIGN IN: the user's ids go to the session that the other pages read
+    protected void btnLogin_Click(object sender, EventArgs e)
+    {
+        SqlParameter[] EP = new SqlParameter[2];
+        EP[0] = new SqlParameter("@UserName", System.Data.SqlDbType.NVarChar, 50);
+        EP[0].Value = txtUserName.Text;
+        EP[1] = new SqlParameter("@Password", System.Data.SqlDbType.NVarChar, 50);
+        EP[1].Value = txtPassword.Text;
+        System.Data.DataTable dtUser = new iERP_DataLayer().GetDataSet("UserMaster_Login", EP).Tables[0];
+        if (dtUser.Rows.Count == 0)
+        {
+            ObjFunctions.AlertUser("Invalid User Name or Password", this.Page);
+            return;
+        }
+        Session["UserId"] = dtUser.Rows[0]["UserId"].ToString();
+        Session["BusinessUnitId"] = dtUser.Rows[0]["BusinessUnitId"].ToString();
+        Session["BranchId"] = dtUser.Rows[0]["BranchId"].ToString();
+        Response.Redirect("CompanyInformation.aspx");
+    }
    
 }
