@@ -45,6 +45,7 @@ static class SqlServer
         SqliteFunction.RegisterFunction(typeof(CharIndex));
         using (SqliteConnection db = Open())
         {
+            Run(db, "PRAGMA journal_mode=WAL", new Dictionary<string, object>(), null);
             foreach (string batch in Regex.Split(File.ReadAllText(args[0]), @"^\s*GO\s*$", RegexOptions.Multiline | RegexOptions.IgnoreCase))
             {
                 if (!Register(batch) && fresh) Run(db, batch, new Dictionary<string, object>(), null);
@@ -64,7 +65,7 @@ static class SqlServer
     {
         SqliteConnection db = new SqliteConnection("Data Source=" + DatabaseFile);
         db.Open();
-        Run(db, "PRAGMA journal_mode=WAL; PRAGMA busy_timeout=10000", new Dictionary<string, object>(), null);
+        Run(db, "PRAGMA busy_timeout=10000", new Dictionary<string, object>(), null);
         return db;
     }
 
@@ -225,7 +226,10 @@ class TdsSession
                 Send();
             }
         }
-        catch (IOException) { }
+        catch (Exception ex)
+        {
+            Console.WriteLine(ex.Message);
+        }
         finally
         {
             if (Db != null) Db.Dispose();
@@ -343,18 +347,22 @@ class TdsSession
 
     void Rpc(byte[] message, int at)
     {
+        // by name, or by id: 10 is sp_executesql (statement and declarations unnamed, then the named values)
         int nameLength = BitConverter.ToUInt16(message, at);
-        if (nameLength == 0xFFFF) throw new NotSupportedException("RPC by procedure id is not supported");
-        string name = Encoding.Unicode.GetString(message, at + 2, nameLength * 2);
-        at += 2 + nameLength * 2 + 2;
+        string name = nameLength == 0xFFFF ? "#" + BitConverter.ToUInt16(message, at + 2) : Encoding.Unicode.GetString(message, at + 2, nameLength * 2);
+        at += (nameLength == 0xFFFF ? 4 : 2 + nameLength * 2) + 2;
         Dictionary<string, object> named = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);
+        List<object> positional = new List<object>();
         while (at < message.Length && message[at] != 0x80 && message[at] != 0xFF)
         {
             string parameter = Encoding.Unicode.GetString(message, at + 1, message[at] * 2);
             at += 1 + message[at] * 2 + 1;
-            named[parameter] = Value(message, ref at);
+            if (parameter == "") positional.Add(Value(message, ref at));
+            else named[parameter] = Value(message, ref at);
         }
-        SqlServer.Call(Db, name, named, new List<object>(), this);
+        if (name == "#10") SqlServer.Run(Db, (string)positional[0], named, this);
+        else if (name.StartsWith("#")) throw new NotSupportedException("RPC procedure id " + name.Substring(1) + " is not supported");
+        else SqlServer.Call(Db, name, named, positional, this);
         B(0x79); U32(0);
         B(0xFE); U16(0); U16(0); U32(0); U32(0);
     }
@@ -398,7 +406,7 @@ class TdsSession
     void Transaction(byte[] message, int at)
     {
         int request = BitConverter.ToUInt16(message, at);
-        SqlServer.Run(Db, request == 5 ? "BEGIN" : request == 7 ? "COMMIT" : "ROLLBACK", new Dictionary<string, object>(), null);
+        SqlServer.Run(Db, request == 5 ? "BEGIN IMMEDIATE" : request == 7 ? "COMMIT" : "ROLLBACK", new Dictionary<string, object>(), null);
         if (request == 5) TransactionId++;
         byte[] id = BitConverter.GetBytes(TransactionId);
         B(0xE3); U16(11);
