@@ -109,6 +109,21 @@ public class InstrumentConfigTests
     }
 
     [Fact]
+    public void BreakCheck_StopsTheCheckAndItsTimer()
+    {
+        long unit;
+        Site site = AddWithNewUser(out unit);
+        site.Event("imgbtnCheckAvailable", "txtEquipmentId1", "127", "txtEquipmentId2", "0", "txtEquipmentId3", "0", "txtEquipmentId4", "5");
+        Assert.Contains("Checking equipment", site.Html);
+        site.Event("imgbtnBreakCheck");
+        Assert.Equal(0L, Site.Scalar("SELECT COUNT(*) FROM EquipmentMasterWrite WHERE BusinessUnitId = @p0 AND Status = 'SP'", unit));
+        site.Event("tmrCheckInstrument");
+        Assert.DoesNotContain("Checking equipment", site.Html);
+        Assert.Contains("\"enabled\":false", site.Html);
+        Assert.Empty(site.Alerts);
+    }
+
+    [Fact]
     public void Add_InTheLiteEdition_IsRefusedFromTheSixthActiveEquipment()
     {
         long unit;
