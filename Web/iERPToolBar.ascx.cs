@@ -2,7 +2,6 @@ using System;
 using System.Data;
 using System.Data.SqlClient;
 using System.Web.UI;
-using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
 
 public class ToolBarAddArgs : EventArgs { public bool handled; }
@@ -27,8 +26,6 @@ public partial class iERPToolBar : UserControl
     public enum ToolBarButton { Add, Edit, Save, Delete, Find, Help, Print, Refresh, Exit }
 
     protected Label lblCaption;
-    protected HtmlTableCell tclAdd, tclEdit, tclSave, tclDelete, tclFind, tclHelp, tclPrint, tclRefresh, tclExit;
-    protected Button btnAdd, btnEdit, btnSave, btnDelete, btnFind, btnHelp, btnPrint, btnRefresh, btnExit;
     protected ListBox lstRecordList;
     protected TextBox txtComments;
 

@@ -55,7 +55,8 @@ public class iERP_DataLayer
     public SqlDataReader GetDataReader(string sql)
     {
         SqlConnection conn = OpenConnection();
-        return NewCommand(sql, CommandType.Text, conn, null).ExecuteReader(SqlObjTran == null ? CommandBehavior.CloseConnection : CommandBehavior.Default);
+        try { return NewCommand(sql, CommandType.Text, conn, null).ExecuteReader(SqlObjTran == null ? CommandBehavior.CloseConnection : CommandBehavior.Default); }
+        catch { CloseConnection(conn); throw; }
     }
 
     public int ExecuteNonQuery(string procName, SqlParameter[] parameters)

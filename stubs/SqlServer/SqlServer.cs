@@ -340,7 +340,6 @@ class TdsSession
             foreach (Match arg in Regex.Matches(exec.Groups[2].Value, @"N?'(?:[^']|'')*'|[^,\s][^,]*")) args.Add(SqlServer.Literal(arg.Value));
             SqlServer.Call(Db, exec.Groups[1].Value, new Dictionary<string, object>(), args, this);
         }
-        else if (Regex.IsMatch(sql, @"^\s*SET\s", RegexOptions.IgnoreCase)) Done(0, 0);
         else SqlServer.Run(Db, sql, new Dictionary<string, object>(), this);
         Done(0, 0);
     }
