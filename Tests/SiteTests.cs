@@ -35,9 +35,9 @@ public class StartPageTests
     [Fact]
     public void LogOut_AuditsRemovesTheChartAndEndsTheSession()
     {
-        long userId;
-        string user = Site.NewUser(out userId);
-        userId = (long)Site.Scalar("SELECT UserId FROM UserMaster WHERE UserName = @p0", user);
+        long unit;
+        string user = Site.NewUser(out unit);
+        long userId = (long)Site.Scalar("SELECT UserId FROM UserMaster WHERE UserName = @p0", user);
         string chart = Site.RepositoryFile("Web/TempImages/ChartPicture" + userId + ".png");
         Directory.CreateDirectory(Path.GetDirectoryName(chart));
         File.WriteAllText(chart, "chart");
