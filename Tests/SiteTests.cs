@@ -96,6 +96,7 @@ public class InstrumentConfigTests
         Assert.Equal("Freezer 2", Site.Scalar("SELECT EquipmentName FROM EquipmentMaster WHERE EquipmentMasterId = @p0", id));
         Assert.Equal(1L, Site.Scalar("SELECT COUNT(*) FROM EquipmentMaster WHERE BusinessUnitId = @p0", unit));
         Assert.Equal(1L, Site.Scalar("SELECT COUNT(*) FROM EquipmentMasterWrite WHERE EquipmentMasterId = @p0", id));
+        Assert.Contains(">Freezer 2</option>", site.Get(Page.Replace("EquipmentMasterSearch", "EquipmentTypeSearch")).Click("iERPToolBar1$btnFind").Html);
     }
 
     [Fact]

@@ -37,7 +37,7 @@ public partial class InstrumentConfig : System.Web.UI.Page
         string IsAccMod = PgAccess.Substring(3, 1);
         
         iERPToolBar1.Caption = Request.QueryString["MNN"];
-        iERPToolBar1.MainTable = Request.QueryString["SearchCode"].Replace("Search", string.Empty);
+        iERPToolBar1.MainTable = "EquipmentMaster";
         iERPToolBar1.PageAccess = PgAccess;
         iERPToolBar1.ToolBarAdd += new EventHandler<ToolBarAddArgs>(this.ToolBar_Add);
         iERPToolBar1.ToolBarEdit += new EventHandler<ToolBarEditArgs>(this.ToolBar_Edit);
