@@ -7,13 +7,13 @@ using Xunit;
 public class InstallerTests
 {
     [Fact]
-    public void Install_StopsOnMissingParameters()
+    public void Install_StopsOnMissingParametersAndWithoutIIS()
     {
         WebInstaller installer = new WebInstaller();
         installer.Context = new InstallContext(null, new[] { "targetvdir=iERP" });
         Assert.Equal("IIS Site Name Not Specified!", Assert.Throws<InstallException>(() => installer.Install(new Hashtable())).Message);
         installer.Context = new InstallContext(null, new[] { "targetsite=/LM/W3SVC/1", "targetvdir=iERP", "filePath2=iERP" });
-        Assert.Equal("Server Name String is null", Assert.Throws<Exception>(() => installer.Install(new Hashtable())).Message);
+        Assert.Equal("IIS Is Not Installed", Assert.Throws<Exception>(() => installer.Install(new Hashtable())).Message);
     }
 }
 

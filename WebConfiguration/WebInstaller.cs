@@ -119,7 +119,7 @@ namespace WebConfiguration
             // Register Script Maps
             RegisterScriptMaps(targetSite, targetVDir);
 
-			String siteName = "W3SVC";
+			String siteName = targetSite;
             if (siteName == null)
                 throw new Exception("Site name is null");
 			
@@ -132,7 +132,7 @@ namespace WebConfiguration
             ConfigureDatabase(siteName, appPath, ServerName, targetDirectory, dbName, dbNameArchive, dbUserName, dbPwd);
 
             // Copy directory to a location where it does not exist
-            this.CopyDirectory(Context.Parameters["TargetDir"] + "aspnet_client", Context.Parameters["TargetDir"].ToString().Substring(0, 19) + "aspnet_client", true);
+            this.CopyDirectory(Context.Parameters["TargetDir"] + "aspnet_client", Path.Combine(Path.GetDirectoryName(Context.Parameters["TargetDir"].TrimEnd('\\')), "aspnet_client"), true);
 
             // The AJAX extensions installer runs as its own process and is not awaited, so this
             // install step completes independently of it.
@@ -172,7 +172,7 @@ namespace WebConfiguration
             try
             {
                 DirectoryEntry oDirEntry = new DirectoryEntry("IIS://LocalHost/W3SVC/1/Root");
-                if (oDirEntry == null)
+                if (oDirEntry.NativeObject == null)
                     return false;
             }
             catch (Exception)
@@ -239,6 +239,7 @@ namespace WebConfiguration
             }
             catch (Exception )
             {
+                throw;
             }
         }
 
