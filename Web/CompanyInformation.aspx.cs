@@ -35,7 +35,7 @@ public partial class CompanyInformation : System.Web.UI.Page
         }
         catch (Exception ex)
         {
-            GenFunction.AlertUser(ex.Message.ToString(), this.Page);
+            GenFunction.AlertUser(ex.Message, this.Page);
         }
         // A result of 1 marks the Lite edition.
         if (GenFunction.ICDAS_VER() == 1)

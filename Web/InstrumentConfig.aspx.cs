@@ -30,7 +30,7 @@ public partial class InstrumentConfig : System.Web.UI.Page
         //==========================================
         // METHOD - EVENTS INITIALIZATION | START
         //==========================================
-        PgAccess = Request.QueryString["PgAccess"].ToString();         
+        PgAccess = Request.QueryString["PgAccess"];         
         string IsAccView = PgAccess.Substring(0, 1);
         string IsAccAdd = PgAccess.Substring(1, 1);
         string IsAccDel = PgAccess.Substring(2, 1);
@@ -756,7 +756,7 @@ public partial class InstrumentConfig : System.Web.UI.Page
         }
         catch (Exception ex)
         {
-            iERPToolBar1.GenFunction.AlertUser(ex.Message.ToString(), this.Page);
+            iERPToolBar1.GenFunction.AlertUser(ex.Message, this.Page);
         }
         finally
         {

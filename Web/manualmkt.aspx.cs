@@ -25,10 +25,10 @@ public partial class ManualMKT : System.Web.UI.Page
 
         if (Request.QueryString["MDN"] != null)
         {
-            Session["MENUNAME"] = Request.QueryString["MDN"].ToString();
+            Session["MENUNAME"] = Request.QueryString["MDN"];
         }
 
-        PgAccess = Request.QueryString["PgAccess"].ToString();
+        PgAccess = Request.QueryString["PgAccess"];
 
         PgAccess.Substring(0, 1);
         PgAccess.Substring(1, 1);
@@ -49,7 +49,7 @@ public partial class ManualMKT : System.Web.UI.Page
             hdnBranchId.Value = Session["BranchId"].ToString();
             txtFromDate.Text = GenFunction.FormatDate(DateTime.Now.AddDays(-1));
             txtToDate.Text = GenFunction.FormatDate(DateTime.Now);
-            FillObject.FillDropDown("EquipmentMaster_Populate", "EquipmentStatus@TINYINT@0=2~BranchId@Bigint@0=" + hdnBranchId.Value.ToString(), cmbInstrument, "Equipment");
+            FillObject.FillDropDown("EquipmentMaster_Populate", "EquipmentStatus@TINYINT@0=2~BranchId@Bigint@0=" + hdnBranchId.Value, cmbInstrument, "Equipment");
 
         }
 
@@ -76,7 +76,7 @@ public partial class ManualMKT : System.Web.UI.Page
             arrPrarms[0].Value = cmbInstrument.SelectedValue;
 
             arrPrarms[1] = new SqlParameter("@txtFromToDate", SqlDbType.NVarChar, 50);
-            arrPrarms[1].Value = Convert.ToDateTime(txtFromDate.Text.ToString()).ToString("yyyy-MM-dd HH:mm:ss") + "@" + Convert.ToDateTime(txtToDate.Text.ToString() + " 23:59:00").ToString("yyyy-MM-dd HH:mm:ss");      
+            arrPrarms[1].Value = Convert.ToDateTime(txtFromDate.Text).ToString("yyyy-MM-dd HH:mm:ss") + "@" + Convert.ToDateTime(txtToDate.Text + " 23:59:00").ToString("yyyy-MM-dd HH:mm:ss");      
 
             clsiERP.ExecuteNonQuery("Equipment_ManualMKT_Update", arrPrarms);   
 

@@ -207,7 +207,7 @@ namespace WebConfiguration
                 ConnectionStringSettings connObj = new ConnectionStringSettings();
 
                 connObj.Name = DATABASE_CONNECTION_KEY;
-                connObj.ConnectionString = Cryptography.Encrypt("User Id=" + dbUserName + ";Data Source=" + ServerName.Replace(@"\", @"\").ToString()  + ";persist security info=True;initial catalog=" + dbName + ";password=" + dbPwd + ";Max Pool Size=1000;Connect Timeout=30;");
+                connObj.ConnectionString = Cryptography.Encrypt("User Id=" + dbUserName + ";Data Source=" + ServerName.Replace(@"\", @"\")  + ";persist security info=True;initial catalog=" + dbName + ";password=" + dbPwd + ";Max Pool Size=1000;Connect Timeout=30;");
                 connObj.ProviderName = "System.Data.SqlClient";
 
                 ConnectionStringSettings connObjArchive = new ConnectionStringSettings();
@@ -215,7 +215,7 @@ namespace WebConfiguration
                 connObjArchive.Name = DATABASE_CONNECTION_KEY_ARCHIVE;
                 // Identical to the main entry except for initial catalog, so both databases must
                 // accept the same server, user and password.
-                connObjArchive.ConnectionString = Cryptography.Encrypt("User Id=" + dbUserName + ";Data Source=" + ServerName.Replace(@"\", @"\").ToString() + ";persist security info=True;initial catalog=" + dbNameArchive + ";password=" + dbPwd + ";Max Pool Size=1000;Connect Timeout=30;");
+                connObjArchive.ConnectionString = Cryptography.Encrypt("User Id=" + dbUserName + ";Data Source=" + ServerName.Replace(@"\", @"\") + ";persist security info=True;initial catalog=" + dbNameArchive + ";password=" + dbPwd + ";Max Pool Size=1000;Connect Timeout=30;");
                 connObjArchive.ProviderName = "System.Data.SqlClient";
 
                 // Clearing first drops every existing connection string, so after saving the
