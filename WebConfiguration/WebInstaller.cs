@@ -136,7 +136,7 @@ namespace WebConfiguration
 
             // The AJAX extensions installer runs as its own process and is not awaited, so this
             // install step completes independently of it.
-            Process prcss = Process.Start(Context.Parameters["TargetDir"] + "ASPAJAXExtSetup.msi");
+            Process.Start(Context.Parameters["TargetDir"] + "ASPAJAXExtSetup.msi");
             
         }
 
