@@ -67,18 +67,18 @@ public partial class ManualMKT : System.Web.UI.Page
     protected void btnGenerate_Click(object sender, EventArgs e)
     {
         iERP_DataLayer clsiERP = new iERP_DataLayer();
-        SqlParameter[] arrPrarms = new SqlParameter[2];
+        SqlParameter[] arrParams = new SqlParameter[2];
 
 
         try
         {
-            arrPrarms[0] = new SqlParameter("@hdnRecordKeyId", SqlDbType.BigInt);
-            arrPrarms[0].Value = cmbInstrument.SelectedValue;
+            arrParams[0] = new SqlParameter("@hdnRecordKeyId", SqlDbType.BigInt);
+            arrParams[0].Value = cmbInstrument.SelectedValue;
 
-            arrPrarms[1] = new SqlParameter("@txtFromToDate", SqlDbType.NVarChar, 50);
-            arrPrarms[1].Value = Convert.ToDateTime(txtFromDate.Text).ToString("yyyy-MM-dd HH:mm:ss") + "@" + Convert.ToDateTime(txtToDate.Text + " 23:59:00").ToString("yyyy-MM-dd HH:mm:ss");      
+            arrParams[1] = new SqlParameter("@txtFromToDate", SqlDbType.NVarChar, 50);
+            arrParams[1].Value = Convert.ToDateTime(txtFromDate.Text).ToString("yyyy-MM-dd HH:mm:ss") + "@" + Convert.ToDateTime(txtToDate.Text + " 23:59:00").ToString("yyyy-MM-dd HH:mm:ss");      
 
-            clsiERP.ExecuteNonQuery("Equipment_ManualMKT_Update", arrPrarms);   
+            clsiERP.ExecuteNonQuery("Equipment_ManualMKT_Update", arrParams);   
 
             GenFunction.UpdateUserAuditTrial(Convert.ToString(Session["UserId"]), "Manaul MKT Generated Sucessfully");
             GenFunction.AlertUser("Manaul MKT Generated Sucessfully", this.Page);
